@@ -1,0 +1,34 @@
+using Autodesk.Revit.UI;
+
+namespace RapidRebar
+{
+    /// <summary>
+    /// The add-in's entry point, named by RapidRebar.addin: Revit calls OnStartup when it starts.
+    /// </summary>
+    public class App : IExternalApplication
+    {
+        internal const string TAB_NAME = "RapidRebar";
+        internal const string PANEL_NAME = "RapidRebar";
+
+        public Result OnStartup(UIControlledApplication application)
+        {
+            if (CheckEntitlement.IsExpired())
+            {
+                TaskDialog.Show(
+                    "Entitlement API",
+                    "RapidRebar has expired.\nPlease contact with RapidRebar team to extend your license.");
+                return Result.Failed;
+            }
+
+            Utils.ShowExpDateMessage();
+            application.CreateRibbonTab(TAB_NAME);
+            Utils.CreateRibbonPanel(application, TAB_NAME, PANEL_NAME);
+            return Result.Succeeded;
+        }
+
+        public Result OnShutdown(UIControlledApplication application)
+        {
+            return Result.Succeeded;
+        }
+    }
+}
