@@ -7,9 +7,6 @@ namespace RapidRebar
     /// </summary>
     public class App : IExternalApplication
     {
-        internal const string TAB_NAME = "RapidRebar";
-        internal const string PANEL_NAME = "RapidRebar";
-
         public Result OnStartup(UIControlledApplication application)
         {
             if (CheckEntitlement.IsExpired())
@@ -21,8 +18,8 @@ namespace RapidRebar
             }
 
             Utils.ShowExpDateMessage();
-            application.CreateRibbonTab(TAB_NAME);
-            Utils.CreateRibbonPanel(application, TAB_NAME, PANEL_NAME);
+            application.CreateRibbonTab("RapidRebar");
+            Utils.CreateRibbonPanel(application, "RapidRebar", "RapidRebar");
             return Result.Succeeded;
         }
 
