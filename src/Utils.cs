@@ -195,8 +195,8 @@ namespace RapidRebar
                 if (doc.ActiveView.ViewType == ViewType.DraftingView)
                 {
                     Console.WriteLine("View is drafting view.");
-                    XYZ normal = (doc.ActiveView as View).ViewDirection;
-                    XYZ origin = (doc.ActiveView as View).Origin;
+                    XYZ normal = doc.ActiveView.ViewDirection;
+                    XYZ origin = doc.ActiveView.Origin;
 
 
                     using (Transaction tx = new Transaction(doc, "Add Plane"))
@@ -213,14 +213,14 @@ namespace RapidRebar
                     using (Transaction tx = new Transaction(doc, "Add Plane"))
                     {
                         tx.Start();
-                        XYZ normal = (doc.ActiveView as View).ViewDirection;
-                        XYZ origin = (doc.ActiveView as View).Origin;
+                        XYZ normal = doc.ActiveView.ViewDirection;
+                        XYZ origin = doc.ActiveView.Origin;
 
                         SketchPlane s = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, origin));
                         sp = s;
 
                         Console.WriteLine("Sketch plane created.");
-                        (doc.ActiveView as View).SketchPlane = s;
+                        doc.ActiveView.SketchPlane = s;
                         tx.Commit();
                         return true;
                     }
