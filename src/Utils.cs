@@ -216,11 +216,10 @@ namespace RapidRebar
                         XYZ normal = doc.ActiveView.ViewDirection;
                         XYZ origin = doc.ActiveView.Origin;
 
-                        SketchPlane s = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, origin));
-                        sp = s;
+                        sp = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, origin));
 
                         Console.WriteLine("Sketch plane created.");
-                        doc.ActiveView.SketchPlane = s;
+                        doc.ActiveView.SketchPlane = sp;
                         tx.Commit();
                         return true;
                     }
@@ -307,10 +306,7 @@ namespace RapidRebar
             XYZ normal = doc.ActiveView.ViewDirection;
             XYZ direction = doc.ActiveView.RightDirection;
 
-            var xdir = normal;
-            var ydir = origin;
-
-            Plane plane = Plane.CreateByNormalAndOrigin(xdir, ydir);
+            Plane plane = Plane.CreateByNormalAndOrigin(normal, origin);
 
             SketchPlane sp = SketchPlane.Create(uiapp.ActiveUIDocument.Document, plane);
             return sp;
